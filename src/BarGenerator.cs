@@ -12,6 +12,7 @@ public class BarGenerator : MonoBehaviour
     {
         List<PropStat> stats = GetComponent<ODataClient>().StatsResult;
         int maxCount = stats.Max(s => s.Count);
+        QueryBuilder query = GetComponent<QueryBuilder>();
         for (int i = 0; i < stats.Count; i++)
         {
             GameObject bar = GameObject.CreatePrimitive(PrimitiveType.Cube);
@@ -21,7 +22,7 @@ public class BarGenerator : MonoBehaviour
             bar.transform.position = new Vector3(i - (stats.Count - 1) / 2f, height / 2, 0);
             BarStat barStat = bar.AddComponent<BarStat>();
             barStat.Stat = stats[i];
-            barStat.Query = GetComponent<QueryBuilder>();
+            barStat.Query = query;
             bars.Add(bar);
         }
     }

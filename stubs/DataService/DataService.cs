@@ -25,10 +25,12 @@ public static class DataService
         var query = context.Request.QueryString;
         string folder = Path.Combine(AppContext.BaseDirectory, "data"), table = context.Request.Url.AbsolutePath.Trim('/');
         string file = Path.Combine(folder, table + ".csv"), prop = query["prop"];
-        object value = Directory.GetFiles(folder, "*.csv").Select(f => new { url = Path.GetFileNameWithoutExtension(f) });
-        if (table != "" && !File.Exists(file))
+        object value = null;
+        if (table == "")
+            value = Directory.GetFiles(folder, "*.csv").Select(f => new { url = Path.GetFileNameWithoutExtension(f) });
+        else if (!File.Exists(file))
             context.Response.StatusCode = 404;
-        else if (table != "")
+        else
         {
             List<string[]> rows = File.ReadAllLines(file).Select(line => line.Split(',')).ToList();
             string[] names = rows[0];
