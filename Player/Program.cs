@@ -21,8 +21,8 @@ public static class Program
         new GameObject("Main Camera").AddComponent<Camera>().transform.position = new Vector3(0, 5, -20);
     }
 
-    // Does what the line says in one frame, runs frames until no request or callback is pending,
-    // then tells what the GUI drew last and where each object stands.
+    // Does what the line says in one frame, runs frames until no request or callback is pending, then
+    // tells what the GUI drew and where each object stands.
     public static string Step(string line)
     {
         string[] words = line.Split(' ');

@@ -23,7 +23,7 @@ namespace UnityEngine
     public class MonoBehaviour : Component { }
     public class Camera : Component
     {
-        public static Camera main => GameObject.all.Select(g => g.GetComponent<Camera>()).First(c => c != null);
+        public static Camera main => GameObject.Find("Main Camera").GetComponent<Camera>();
     }
 
     public class Transform

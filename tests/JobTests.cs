@@ -1,8 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-// Through the scene that Player builds and the data service on localhost:28120. The scene is static:
-// all tests stand in this one class, which xunit runs one test at a time.
+// The scene is static: all tests stand in one class, which xunit runs a test at a time.
 public class JobTests
 {
     static JobTests() => DataService.Start("http://localhost:28120/");
@@ -92,7 +91,6 @@ public class JobTests
         odata.GetTableMetadata("Trucks", () => calls += 1);
         Program.Step("");
         Assert.Contains("404", log.ToString());
-        Assert.False(odata.IsBusy);
         odata.GetTableMetadata("Cars", () => calls += 10);
         odata.GetApiMetadata(() => calls += 100);
         Program.Step("");

@@ -6,9 +6,9 @@ using System.Text.Json;
 
 public static class DataService
 {
-    public static void Main(string[] args)
+    public static void Main()
     {
-        Start(args.Length > 0 ? args[0] : "http://localhost:28120/");
+        Start("http://localhost:28120/");
         Thread.Sleep(Timeout.Infinite);
     }
 
