@@ -89,6 +89,7 @@ public class ODataClient : MonoBehaviour
     void client_DownloadStringCompleted(string error, string result)
     {
         var response = new { Error = error, Result = result };
+        www.Dispose();
             if (response.Error != null)
             {
                 Debug.LogError(response.Error.ToString());

@@ -65,10 +65,11 @@ public class QueryBuilder : MonoBehaviour
 			{
 				if (GUILayout.Button(apiMetadata[i]))
 				{
-					tableName = apiMetadata[i];
+					string table = apiMetadata[i];
 					tableMetadata = null;
-					odata.GetTableMetadata(apiMetadata[i], () =>
+					odata.GetTableMetadata(table, () =>
 					{
+						tableName = table;
 						tableMetadata = odata.TableMetaResult;
 						showPropSelector = true;
 						scrollPos = Vector2.zero;
@@ -137,11 +138,12 @@ public class QueryBuilder : MonoBehaviour
     /// </summary>
     public void AddFilter(string valMin, string valMax)
     {
+        int last = showPropSelector && filters.Last().StartsWith(lastProp.Name + " lt ") ? 2 : 1;
         if (valMin == valMax)
         {
             if (showPropSelector)
             {
-                filters.RemoveAt(filters.Count - 1);
+                filters.RemoveRange(filters.Count - last, last);
             }
             addFilter(valMin, "eq");
         }
@@ -149,7 +151,7 @@ public class QueryBuilder : MonoBehaviour
         {
             if (showPropSelector)
             {
-                filters.RemoveRange(filters.Count - 2, 2);
+                filters.RemoveRange(filters.Count - last, last);
             }
             addFilter(valMin, "ge");
             addFilter(valMax, "lt");

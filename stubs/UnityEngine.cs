@@ -79,6 +79,7 @@ namespace UnityEngine
         public bool isDone => get.IsCompleted;
         public string error => get.IsFaulted ? get.Exception.InnerException.Message : null;
         public string text => get.IsCompletedSuccessfully ? get.Result : "";
+        public void Dispose() { }
     }
 
     public struct Vector2

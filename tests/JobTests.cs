@@ -61,6 +61,8 @@ public class JobTests
         Assert.StartsWith("Make=Kia → Year", Program.Step("Year"));
         Assert.Equal(20, Rows());
         Program.Step("tap 2018");
+        odata.GetComponent<QueryBuilder>().AddFilter("2016", "2019");
+        Program.Step("tap 2018");
         Assert.StartsWith("Make=Kia and Year=2018 → Power", Program.Step("Power"));
         Assert.Equal(8, Rows());
     }
@@ -88,8 +90,8 @@ public class JobTests
         StringWriter log = new StringWriter();
         Console.SetError(log);
         int calls = 0;
-        odata.GetTableMetadata("Trucks", () => calls += 1);
-        Program.Step("");
+        odata.ApiMetaResult.Add("Trucks");
+        Assert.StartsWith("Select Table:", Program.Step("Trucks"));
         Assert.Contains("404", log.ToString());
         odata.GetTableMetadata("Cars", () => calls += 10);
         odata.GetApiMetadata(() => calls += 100);
