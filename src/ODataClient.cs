@@ -88,17 +88,16 @@ public class ODataClient : MonoBehaviour
 
     void client_DownloadStringCompleted(string error, string result)
     {
-        var response = new { Error = error, Result = result };
         www.Dispose();
-            if (response.Error != null)
+            if (error != null)
             {
-                Debug.LogError(response.Error.ToString());
+                Debug.LogError(error);
                 this.callback = null;
                 IsBusy = false;
                 return;
             }
 
-            this.JsonResult = SimpleJSON.JSONNode.Parse(response.Result);
+            this.JsonResult = SimpleJSON.JSONNode.Parse(result);
             // The OData context URL decides which result list this response fills. The other lists
             // keep their previous contents.
             string context = this.JsonResult["@odata.context"].Value;
