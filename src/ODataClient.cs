@@ -103,11 +103,11 @@ public class ODataClient : MonoBehaviour
             string context = this.JsonResult["@odata.context"].Value;
             if (context.EndsWith("$metadata"))
             {
-                ApiMetaResult = JsonResult["value"].Childs.Select(jObj => jObj["url"].Value ).ToList<string>();
+                ApiMetaResult = JsonResult["value"].Childs.Select(jObj => jObj["url"].Value ).ToList();
             }
             if (context.Contains("PropInfo"))
             {
-                TableMetaResult = JsonResult["value"].Childs.Select(jObj => new PropInfo { Name = jObj["Name"].Value, Type = jObj["Type"].Value }).ToList<PropInfo>();
+                TableMetaResult = JsonResult["value"].Childs.Select(jObj => new PropInfo { Name = jObj["Name"].Value, Type = jObj["Type"].Value }).ToList();
             }
             if (context.Contains("PropStat"))
             {
