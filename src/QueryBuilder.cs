@@ -138,21 +138,17 @@ public class QueryBuilder : MonoBehaviour
     /// </summary>
     public void AddFilter(string valMin, string valMax)
     {
-        int last = showPropSelector && filters.Last().StartsWith(lastProp.Name + " lt ") ? 2 : 1;
+        if (showPropSelector)
+        {
+            int last = filters.Last().StartsWith(lastProp.Name + " lt ") ? 2 : 1;
+            filters.RemoveRange(filters.Count - last, last);
+        }
         if (valMin == valMax)
         {
-            if (showPropSelector)
-            {
-                filters.RemoveRange(filters.Count - last, last);
-            }
             addFilter(valMin, "eq");
         }
         else
         {
-            if (showPropSelector)
-            {
-                filters.RemoveRange(filters.Count - last, last);
-            }
             addFilter(valMin, "ge");
             addFilter(valMax, "lt");
         }
